@@ -1,0 +1,9 @@
+using System;
+
+namespace ThreadLib
+{
+	public class ExceptionEventArgs : EventArgs
+	{
+		public Exception Exception { get; set; }
+	}
+}
