@@ -1,0 +1,10 @@
+namespace Example
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            ConcurrentProcessingExample.RunParallelExample_FibonacciCalculation();
+        }
+    }
+}
