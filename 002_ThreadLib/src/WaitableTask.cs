@@ -96,10 +96,10 @@ namespace ThreadLib
 			if (!IsStarted || IsComplete)
 			{
 				_completeEvent.Reset();
-				_asyncToken = _invokeDelegate.BeginInvoke(_parameters, Callback, this);
 				//start timer
 				_timer.Reset();
 				_timer.Start();
+				_asyncToken = _invokeDelegate.BeginInvoke(_parameters, Callback, this);
 			}
 			else
 				throw new ApplicationException("Already Started!!");

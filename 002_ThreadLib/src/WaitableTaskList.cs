@@ -93,13 +93,13 @@ namespace ThreadLib
 			_lock.EnterWriteLock();
 			try
 			{
-				for (int i = 0; i < _list.Count; i++)
-				{
-					_list[i].Begin();
-					Interlocked.Increment(ref _started);
-				}
 				//start timer
 				_timer.Restart();
+				for (int i = 0; i < _list.Count; i++)
+				{
+					Interlocked.Increment(ref _started);
+					_list[i].Begin();
+				}
 			}
 			finally { _lock.ExitWriteLock(); }
 		}
