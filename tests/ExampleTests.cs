@@ -36,5 +36,34 @@ namespace Tests
             Assert.Equal(lines.Skip(1).Take(15), lines.Skip(18));
             Assert.All(lines.Skip(1).Take(15), line => Assert.Contains(" a fibonacci number", line));
         }
+
+        [Fact]
+        public void Calculate_WalksTheFibonacciSeries_ToTheClosestTerm()
+        {
+            Fibonacci eight = Calculate(8);
+            Assert.True(eight.IsFibonacciNumber);
+            Assert.Equal(8, eight.ClosestMatch);
+            Assert.Equal(6, eight.Sequence);
+
+            Fibonacci ten = Calculate(10);
+            Assert.False(ten.IsFibonacciNumber);
+            Assert.Equal(8, ten.ClosestMatch);
+            Assert.Equal(6, ten.Sequence);
+
+            Fibonacci twelve = Calculate(12);
+            Assert.Equal(13, twelve.ClosestMatch);
+            Assert.Equal(7, twelve.Sequence);
+
+            Fibonacci largest = Calculate(Int64.MaxValue);
+            Assert.Equal(7540113804746346429, largest.ClosestMatch);
+            Assert.Equal(92, largest.Sequence);
+        }
+
+        private static Fibonacci Calculate(long target)
+        {
+            Task<Fibonacci> run = Task.Run(() => Fibonacci.Calculate(target));
+            Assert.True(run.Wait(Timeout), "Calculate(" + target + ") did not end in time");
+            return run.Result;
+        }
     }
 }

@@ -79,12 +79,13 @@ namespace Example
 
             public static Fibonacci Calculate(Int64 targetNumber)
             {
-                Int64 a = 1, b = 0;
+                Int64 a = 1, b = 1, p = 0;
 
                 while (true)
                 {
-                    Int64 c = a + (a + 1);
-                    if (c >= targetNumber)
+                    Int64 c = a + p;
+                    // c < a: the next term is past Int64.MaxValue, so a is the closest
+                    if (c >= targetNumber || c < a)
                     {
                         Fibonacci results = new Fibonacci() { TargetNumber = targetNumber };
                         if ((c - targetNumber) < (targetNumber - a))
@@ -99,7 +100,7 @@ namespace Example
                         }
                         return results;
                     }
-                    b++; a = c;
+                    b++; p = a; a = c;
 
                     System.Threading.Thread.Sleep(20);
                 }
