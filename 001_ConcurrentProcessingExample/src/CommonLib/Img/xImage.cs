@@ -125,9 +125,9 @@ namespace CommonLib.Img
                         bpp = 3;
                         pos = (x * bpp) + (_lockData.Stride * y);
 
-                        red = _buffer[pos];
+                        blue = _buffer[pos];
                         green = _buffer[pos + 1];
-                        blue = _buffer[pos + 2];
+                        red = _buffer[pos + 2];
                     }
                     break;
                 case System.Drawing.Imaging.PixelFormat.Format32bppRgb:
@@ -136,10 +136,10 @@ namespace CommonLib.Img
                         bpp = 4;
                         pos = (x * bpp) + (_lockData.Stride * y);
 
-                        alpha = _buffer[pos];
-                        red = _buffer[pos + 1];
-                        green = _buffer[pos + 2];
-                        blue = _buffer[pos + 3];
+                        blue = _buffer[pos];
+                        green = _buffer[pos + 1];
+                        red = _buffer[pos + 2];
+                        alpha = _buffer[pos + 3];
                     }
                     break;
                 default:
@@ -203,9 +203,9 @@ namespace CommonLib.Img
                         bpp = 4;
                         pos = (x * bpp) + (_lockData.Stride * y);
 
-                        _buffer[pos] = (byte)red;
+                        _buffer[pos] = (byte)blue;
                         _buffer[pos + 1] = (byte)green;
-                        _buffer[pos + 2] = (byte)blue;
+                        _buffer[pos + 2] = (byte)red;
                         _buffer[pos + 3] = (byte)alpha;
                     }
                     break;
@@ -213,10 +213,10 @@ namespace CommonLib.Img
         }
 
         public int GetYCoordinate(int elementNo)
-        { return elementNo % _lockData.Stride; }
+        { return (int)Math.Floor((double)(elementNo / _lockData.Stride)); }
 
         public int GetXCoordinate(int elementNo)
-        { return (int)Math.Floor((double)(elementNo / _lockData.Stride)); }
+        { return elementNo % _lockData.Stride / GetBytesPerPixel(); }
 
         public ColorElementBGRA GetElementColor(int elementNo)
         {
@@ -226,7 +226,7 @@ namespace CommonLib.Img
             {
                 case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
                     {
-                        return (ColorElementBGRA)((elementNo % 3) + 1);
+                        return (ColorElementBGRA)(elementNo % 3);
 
                     }
                 case System.Drawing.Imaging.PixelFormat.Format32bppRgb:
@@ -274,9 +274,9 @@ namespace CommonLib.Img
 
                         switch (color)
                         {
-                            case ColorElementBGRA.Red: return pos;
+                            case ColorElementBGRA.Blue: return pos;
                             case ColorElementBGRA.Green: return pos + 1;
-                            case ColorElementBGRA.Blue: return pos + 2;
+                            case ColorElementBGRA.Red: return pos + 2;
                             default: return pos;
                         }
                     }
@@ -288,10 +288,10 @@ namespace CommonLib.Img
 
                         switch (color)
                         {
-                            case ColorElementBGRA.Alpha: return pos;
-                            case ColorElementBGRA.Red: return pos + 1;
-                            case ColorElementBGRA.Green: return pos + 2;
-                            case ColorElementBGRA.Blue: return pos + 3;
+                            case ColorElementBGRA.Blue: return pos;
+                            case ColorElementBGRA.Green: return pos + 1;
+                            case ColorElementBGRA.Red: return pos + 2;
+                            case ColorElementBGRA.Alpha: return pos + 3;
                             default: return pos;
                         }
                     }
@@ -319,7 +319,7 @@ namespace CommonLib.Img
 
         public static ColorElementBGRA GetElementColor(int elementNo, int bpp)
         {
-            return (ColorElementBGRA)((elementNo % bpp) + (4 - bpp));
+            return (ColorElementBGRA)(elementNo % bpp);
         }
         public static float GetAveragePixelDifference(byte[] imgA, byte[] imgB, int bpp)
         {
