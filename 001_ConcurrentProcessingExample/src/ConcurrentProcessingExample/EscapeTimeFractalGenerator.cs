@@ -899,7 +899,7 @@ namespace ConcurrentProcessingExample
         public static Bitmap CreateMandelbrotSeries(int width, int height, Color[] colorPoints, int paletteLength)
         {
             //dummy generator for static function
-            EscapeTimeFractalGenerator generator = new EscapeTimeFractalGenerator(width, height, colorPoints, maxIterations);
+            EscapeTimeFractalGenerator generator = new EscapeTimeFractalGenerator(width, height, colorPoints, paletteLength);
             generator.LockImg(ImageLockMode.ReadWrite);
 
             for (int x = 0; x < width; x++)

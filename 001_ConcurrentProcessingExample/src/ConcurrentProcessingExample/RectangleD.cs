@@ -36,7 +36,7 @@ namespace ConcurrentProcessingExample
         }
 
         public RectangleD(Point p, Size s)
-            : this(p.X, p.Y, s.Width, s.Height)
+            : this((double)p.X, p.Y, s.Width, s.Height)
         {
         }
 
