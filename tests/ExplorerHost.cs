@@ -130,6 +130,15 @@ namespace Tests
             return new Shot(generator.RenderInSeries());
         }
 
+        /// <summary>A 24bpp bitmap of one colour.</summary>
+        public static Bitmap Filled(int width, int height, Color color)
+        {
+            var bmp = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(bmp))
+                g.Clear(color);
+            return bmp;
+        }
+
         public bool Same(Shot other)
         {
             return Size == other.Size && Pixels.SequenceEqual(other.Pixels);

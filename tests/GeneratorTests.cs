@@ -73,7 +73,7 @@ namespace Tests
 
             generator.SetPalette(Palette.BlueGreenYellow);
             Shot cleared = new Shot(generator.GetBitmap());
-            Assert.True(cleared.Same(new Shot(Filled(new Size(70, 40), Color.Blue))));
+            Assert.True(cleared.Same(new Shot(Shot.Filled(70, 40, Color.Blue))));
 
             generator.SetImageSize(new Size(30, 20));
             Assert.Equal(new Size(30, 20), Run(generator.Render).Size);
@@ -120,14 +120,6 @@ namespace Tests
             Task<Bitmap> run = Task.Run(render);
             Assert.True(run.Wait(Timeout), "the render did not end in time");
             return new Shot(run.Result);
-        }
-
-        private static Bitmap Filled(Size size, Color color)
-        {
-            var bmp = new Bitmap(size.Width, size.Height);
-            using (Graphics g = Graphics.FromImage(bmp))
-                g.Clear(color);
-            return bmp;
         }
     }
 }

@@ -101,8 +101,8 @@ namespace Tests
         [Fact]
         public void AveragePixelDifference_OfTwoImages_CountsEachColourChannel()
         {
-            xImage a = Filled(Color.FromArgb(100, 50, 10));
-            xImage b = Filled(Color.FromArgb(200, 50, 10));
+            xImage a = Shot.Filled(4, 4, Color.FromArgb(100, 50, 10));
+            xImage b = Shot.Filled(4, 4, Color.FromArgb(200, 50, 10));
             float total;
 
             Assert.Equal(100f / 3, xImage.GetAveragePixelDifference(a, b), 3);
@@ -133,14 +133,6 @@ namespace Tests
 
             Assert.Equal(back, xImage.CalculateAlphaBlend(back, 0x00FF0000));
             Assert.Equal(unchecked((int)0x807F007E), xImage.CalculateAlphaBlend(back, unchecked((int)0x80FF0000)));
-        }
-
-        private static xImage Filled(Color color)
-        {
-            var bmp = new Bitmap(4, 4, PixelFormat.Format24bppRgb);
-            using (Graphics g = Graphics.FromImage(bmp))
-                g.Clear(color);
-            return bmp;
         }
     }
 }
