@@ -88,11 +88,32 @@ namespace Tests
             Assert.Same(boom, raised.GetBaseException());
             Assert.Same(raised, task.LastException);
 
+            for (int i = 0; i < 200; i++)
+            {
+                WaitableTask failing = TaskFactory.Create(() => { throw boom; });
+                failing.Begin();
+                Assert.True(failing.WaitComplete(Timeout));
+                Assert.NotNull(failing.LastException);
+            }
+
+            int calls = 0;
+            IWaitableTask<int> failsSecond = TaskFactory<int>.Create<int>(x => { if (++calls == 2) throw boom; return x; }, 5);
+            failsSecond.Begin();
+            Assert.Equal(5, failsSecond.ReturnComplete(Timeout));
+            failsSecond.Begin();
+            Assert.Same(boom, Assert.ThrowsAny<Exception>(() => failsSecond.ReturnComplete(Timeout)).GetBaseException());
+            Assert.Same(boom, Assert.ThrowsAny<Exception>(() => failsSecond.ReturnComplete(() => { }, 10, Timeout)).GetBaseException());
+            failsSecond.Begin();
+            Assert.Equal(5, failsSecond.ReturnComplete(Timeout));
+
             WaitableTaskList list = TaskFactory.Create<int>(x => { if (x == 1) throw boom; }, new Argument<int>(0), new Argument<int>(1));
             Assert.False(list.HasErrors);
             list.BeginAll();
             Assert.True(list.WaitComplete(Timeout));
             Assert.True(list.HasErrors);
+            IWaitableTask again = list.Tasks.Last();
+            again.Begin();
+            Assert.True(again.WaitComplete(Timeout), "a task of the list failing a second time never completed");
         }
 
         [Fact]

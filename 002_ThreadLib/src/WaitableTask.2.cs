@@ -21,6 +21,7 @@ namespace ThreadLib
 		{
 			if (WaitComplete(yieldTo, yieldPeriod, timeout))
 			{
+				if (_failed) throw LastException;
 				return (TResult)_result;
 			}
 			throw new TimeoutException("Timeout of " + timeout + "ms has Elapsed");
@@ -30,6 +31,7 @@ namespace ThreadLib
 		{
 			if (WaitComplete(timeout))
 			{
+				if (_failed) throw LastException;
 				//return complete result
 				return (TResult)_result;
 			}

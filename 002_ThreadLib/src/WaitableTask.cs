@@ -69,6 +69,7 @@ namespace ThreadLib
 		protected object[] _parameters = null;
 		protected Delegate _method = null;
 		protected List<Exception> _exceptionList = new List<Exception>();
+		protected bool _failed = false;
 
 
 		public WaitableTask()
@@ -96,6 +97,7 @@ namespace ThreadLib
 			if (!IsStarted || IsComplete)
 			{
 				_completeEvent.Reset();
+				_failed = false;
 				//start timer
 				_timer.Reset();
 				_timer.Start();
@@ -143,8 +145,9 @@ namespace ThreadLib
 				}
 				catch (Exception ex)
 				{
-					_completeEvent.Set();
+					_failed = true;
 					OnErrored(ex);
+					_completeEvent.Set();
 				}
 			}
 			finally

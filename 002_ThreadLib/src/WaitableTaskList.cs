@@ -165,7 +165,7 @@ namespace ThreadLib
 				Interlocked.Increment(ref _errored);
 				lock (_exceptions)
 				{
-					_exceptions.Add((IWaitableTask)sender, e.Exception);
+					_exceptions[(IWaitableTask)sender] = e.Exception;
 				}
 			}
 		}
@@ -257,7 +257,12 @@ namespace ThreadLib
 		{
 			get
 			{
-				return ((IWaitableTask<TResult>)_list[index]).Results;
+				_lock.EnterReadLock();
+				try
+				{
+					return ((IWaitableTask<TResult>)_list[index]).Results;
+				}
+				finally { _lock.ExitReadLock(); }
 			}
 		}
 	}
