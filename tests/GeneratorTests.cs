@@ -30,13 +30,14 @@ namespace Tests
         [Fact]
         public void AnisotropicFilter_InsideRender_AndThroughGetBitmap_FiltersThePicture()
         {
-            var plain = new EscapeTimeFractalGenerator(70, 40, Palette.GrayScaleCircular);
-            var filtered = new EscapeTimeFractalGenerator(70, 40, Palette.GrayScaleCircular) { UseAnisotropicFilter = true, AnisotropicFilterIterations = 3 };
+            var plain = new EscapeTimeFractalGenerator(70, 40, Palette.NegativeGreyScaleCircular);
+            var filtered = new EscapeTimeFractalGenerator(70, 40, Palette.NegativeGreyScaleCircular) { UseAnisotropicFilter = true, AnisotropicFilterIterations = 3 };
 
             Shot plainShot = Run(plain.Render);
             Shot filteredShot = Run(filtered.Render);
 
             Assert.False(plainShot.Same(filteredShot));
+            Assert.True(plainShot.Pixels.Take(70 * 4).SequenceEqual(filteredShot.Pixels.Take(70 * 4)), "the filter changed the top row");
             Assert.True(plainShot.Same(Run(() => plain.GetBitmap(0))));
             Assert.True(filteredShot.Same(Run(() => plain.GetBitmap(3))));
         }

@@ -113,6 +113,13 @@ namespace Tests
             Assert.Equal(0f, xImage.GetAveragePixelDifference(a, b, Element.Green, out total));
             Assert.Equal(0f, total);
             Assert.False(a.IsLocked || b.IsLocked);
+
+            // five 24-bit pixels a row: each row ends in a byte of padding
+            xImage c = Shot.Filled(5, 2, Color.FromArgb(100, 50, 10));
+            xImage d = Shot.Filled(5, 2, Color.FromArgb(100, 50, 110));
+            Assert.Equal(100f, xImage.GetAveragePixelDifference(c, d, Element.Blue));
+            Assert.Equal(0f, xImage.GetAveragePixelDifference(c, d, Element.Red));
+            Assert.Equal(100f / 3, xImage.GetAveragePixelDifference(c, d), 3);
         }
 
         [Fact]

@@ -275,7 +275,7 @@ namespace ConcurrentProcessingExample
 
             for (int i = 0; i < iteration_count; i++)
             {
-                byte[] nextBuffer = new byte[_imageBuffer.Length];
+                byte[] nextBuffer = (byte[])_imageBuffer.Clone();
 
                 //slide mask across image rows
                 for (int x = 1; x < _imageSize.Width - 1; x++)
@@ -327,7 +327,7 @@ namespace ConcurrentProcessingExample
 
             for (int i = 0; i < iteration_count; i++)
             {
-                byte[] nextBuffer = new byte[_imageBuffer.Length];
+                byte[] nextBuffer = (byte[])_imageBuffer.Clone();
 
                 List<Argument<int,byte[]>> arguments = new List<Argument<int,byte[]>>();
 
@@ -427,7 +427,7 @@ namespace ConcurrentProcessingExample
             if (!_lockState)
                 return;
 
-            byte[] copyBuffer = new byte[_imageBuffer.Length];
+            byte[] copyBuffer = (byte[])_imageBuffer.Clone();
 
             for (int x = 1; x < _imageSize.Width - 1; x++)
             {
@@ -485,9 +485,9 @@ namespace ConcurrentProcessingExample
                 else
                     midPoint = avS - shift / avgMidPoint;
 
-                 ar = (byte)((r / pS) * midPoint);
-                 ab = (byte)((b / pS) * midPoint);
-                 ag = (byte)((g / pS) * midPoint);
+                 ar = (byte)Math.Min(255, r * Math.Sqrt(midPoint / pS));
+                 ab = (byte)Math.Min(255, b * Math.Sqrt(midPoint / pS));
+                 ag = (byte)Math.Min(255, g * Math.Sqrt(midPoint / pS));
 
 
                 buffer[index] = ar;
@@ -743,7 +743,8 @@ namespace ConcurrentProcessingExample
             _bmp = new Bitmap(_imageSize.Width, _imageSize.Height, PixelFormat.Format24bppRgb);
 
             //clear image
-            Graphics.FromImage(_bmp).Clear(_palette.Colours[0]);
+            using (Graphics gfx = Graphics.FromImage(_bmp))
+                gfx.Clear(_palette.Colours[0]);
             _isCurrent = false;
         }
 

@@ -256,8 +256,10 @@ namespace ConcurrentProcessingExample
                     {
                         int pos = (int)(i * scaleVertical);
                         
-                        gfx.DrawLine(new Pen(Colours[i]), new Point(pos, 0), new Point(pos, imgHeight));
+                        using (Pen pen = new Pen(Colours[i]))
+                            gfx.DrawLine(pen, new Point(pos, 0), new Point(pos, imgHeight));
                     }
+                    gfx.Dispose();
                 }
             }
 

@@ -226,7 +226,9 @@ namespace CommonLib.Img
             {
                 case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
                     {
-                        return (ColorElementBGRA)(elementNo % 3);
+                        //bytes past the last pixel of a row are padding, not a colour
+                        if (elementNo % _lockData.Stride >= _bmp.Width * 3) return ColorElementBGRA.Alpha;
+                        return (ColorElementBGRA)(elementNo % _lockData.Stride % 3);
 
                     }
                 case System.Drawing.Imaging.PixelFormat.Format32bppRgb:
