@@ -485,9 +485,10 @@ namespace ConcurrentProcessingExample
                 else
                     midPoint = avS - shift / avgMidPoint;
 
-                 ar = (byte)Math.Min(255, r * Math.Sqrt(midPoint / pS));
-                 ab = (byte)Math.Min(255, b * Math.Sqrt(midPoint / pS));
-                 ag = (byte)Math.Min(255, g * Math.Sqrt(midPoint / pS));
+                 double scale = Math.Sqrt(midPoint / pS);
+                 ar = (byte)Math.Min(255, r * scale);
+                 ab = (byte)Math.Min(255, b * scale);
+                 ag = (byte)Math.Min(255, g * scale);
 
 
                 buffer[index] = ar;

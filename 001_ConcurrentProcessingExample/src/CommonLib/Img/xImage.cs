@@ -227,7 +227,7 @@ namespace CommonLib.Img
                 case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
                     {
                         //bytes past the last pixel of a row are padding, not a colour
-                        if (elementNo % _lockData.Stride >= _bmp.Width * 3) return ColorElementBGRA.Alpha;
+                        if (GetXCoordinate(elementNo) >= _bmp.Width) return ColorElementBGRA.Alpha;
                         return (ColorElementBGRA)(elementNo % _lockData.Stride % 3);
 
                     }
