@@ -392,9 +392,9 @@ namespace ConcurrentProcessingExample
                     buffer[mask.C.Index + 1] = (byte)(gDiffusion * 255);
                     buffer[mask.C.Index + 2] = (byte)(rDiffusion * 255);
                 }
-                catch(Exception axp)
+                catch(Exception ex)
                 {
-                    Console.WriteLine(axp.Message);
+                    Console.WriteLine(ex.Message);
                 }
             }
         }

@@ -58,8 +58,8 @@ namespace ConcurrentProcessingExample
 		private static Palette _fire = null;
         #endregion
 
-        #region blue-green-blue
-        private static Palette _blueGreenBlue = null;
+        #region blue-green-yellow
+        private static Palette _blueGreenYellow = null;
 		#endregion
 
 		#endregion
@@ -214,17 +214,17 @@ namespace ConcurrentProcessingExample
             {
                 lock (_locker)
                 {
-                    if (_blueGreenBlue == null)
+                    if (_blueGreenYellow == null)
                     {
-                        _blueGreenBlue = CreateGradient(new Color[] { Color.Blue,
-                                                                    Color.Green,
-                                                                    Color.LightGreen,
-                                                                    Color.Yellow}, 1024);
-                        _blueGreenBlue.Name = "Blue-Green-Yellow";
+                        _blueGreenYellow = CreateGradient(new Color[] { Color.Blue,
+                                                                        Color.Green,
+                                                                        Color.LightGreen,
+                                                                        Color.Yellow}, 1024);
+                        _blueGreenYellow.Name = "Blue-Green-Yellow";
                     }
                 }
 
-                return _blueGreenBlue;
+                return _blueGreenYellow;
             }
         
         }
@@ -250,11 +250,11 @@ namespace ConcurrentProcessingExample
                     Graphics gfx = Graphics.FromImage(_bmp);
                     
                     //the scale of the palette colours
-                    float scaleVertical = (float)imgWidth / (float)Colours.Length;
+                    float scaleHorizontal = (float)imgWidth / (float)Colours.Length;
                     
                     for (int i = 0; i < Colours.Length; i++)
                     {
-                        int pos = (int)(i * scaleVertical);
+                        int pos = (int)(i * scaleHorizontal);
                         
                         using (Pen pen = new Pen(Colours[i]))
                             gfx.DrawLine(pen, new Point(pos, 0), new Point(pos, imgHeight));

@@ -79,7 +79,7 @@ namespace Example
 
             public static Fibonacci Calculate(Int64 targetNumber)
             {
-                Int64 a = 1, b = 1, p = 0;
+                Int64 a = 1, sequence = 1, p = 0;
 
                 while (true)
                 {
@@ -91,16 +91,16 @@ namespace Example
                         if ((c - targetNumber) < (targetNumber - a))
                         {
                             results.ClosestMatch = c;
-                            results.Sequence = b + 1;
+                            results.Sequence = sequence + 1;
                         }
                         else
                         {
                             results.ClosestMatch = a;
-                            results.Sequence = b;
+                            results.Sequence = sequence;
                         }
                         return results;
                     }
-                    b++; p = a; a = c;
+                    sequence++; p = a; a = c;
 
                     System.Threading.Thread.Sleep(20);
                 }
