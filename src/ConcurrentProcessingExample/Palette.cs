@@ -280,7 +280,6 @@ namespace ConcurrentProcessingExample
         public static Palette CreateGradient(Color[] colourPoints, int length)
         {
             int range = length / (colourPoints.Length - 1);
-            int remainder = length % colourPoints.Length;
 
             int index = 0;
 

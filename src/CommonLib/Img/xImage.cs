@@ -213,15 +213,13 @@ namespace CommonLib.Img
         }
 
         public int GetYCoordinate(int elementNo)
-        { return (int)Math.Floor((double)(elementNo / _lockData.Stride)); }
+        { return elementNo / _lockData.Stride; }
 
         public int GetXCoordinate(int elementNo)
         { return elementNo % _lockData.Stride / GetBytesPerPixel(); }
 
         public ColorElementBGRA GetElementColor(int elementNo)
         {
-            int bpp = 0;
-
             switch (_bmp.PixelFormat)
             {
                 case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
@@ -259,20 +257,19 @@ namespace CommonLib.Img
         }
         public int GetFirstIndex(int x, int y, int bpp)
         {
-            return 0 + (x * bpp) + (_lockData.Stride * y);
+            return (x * bpp) + (_lockData.Stride * y);
         }
 
         public int GetElementNumber(int x, int y, ColorElementBGRA color)
         {
             int bpp = 0, pos = 0;
-            int alpha = 255, red = 0, green = 0, blue = 0;
 
             switch (_bmp.PixelFormat)
             {
                 case System.Drawing.Imaging.PixelFormat.Format24bppRgb:
                     {
                         bpp = 3;
-                        pos = 0 + (x * bpp) + (_lockData.Stride * y);
+                        pos = (x * bpp) + (_lockData.Stride * y);
 
                         switch (color)
                         {
@@ -286,7 +283,7 @@ namespace CommonLib.Img
                 case System.Drawing.Imaging.PixelFormat.Format32bppArgb:
                     {
                         bpp = 4;
-                        pos = 0 + (x * bpp) + (_lockData.Stride * y);
+                        pos = (x * bpp) + (_lockData.Stride * y);
 
                         switch (color)
                         {
@@ -326,34 +323,27 @@ namespace CommonLib.Img
         public static float GetAveragePixelDifference(byte[] imgA, byte[] imgB, int bpp)
         {
             float totalDif = 0;
-            float pixelCount = 1;
-            try
+            float pixelCount = imgA.Length;
+            if (bpp == 4)
             {
-                pixelCount = (float)(imgA.Length);
-                if (bpp == 4)
+                pixelCount *= 0.75f;
+                for (int i = 0; i < imgA.Length; i++)
                 {
-                    pixelCount *= 0.75f;
-                    for (int i = 0; i < imgA.Length; i++)
-                    {
-                        if (i % 4 != 3)
-                        {
-                            totalDif += Math.Abs(imgA[i] - imgB[i]);
-                        }
-                    }
-                }
-                else
-                {
-                    for (int i = 0; i < imgA.Length; i++)
+                    if (i % 4 != 3)
                     {
                         totalDif += Math.Abs(imgA[i] - imgB[i]);
                     }
                 }
             }
-            finally
+            else
             {
+                for (int i = 0; i < imgA.Length; i++)
+                {
+                    totalDif += Math.Abs(imgA[i] - imgB[i]);
+                }
             }
 
-            return totalDif / (float)pixelCount;
+            return totalDif / pixelCount;
         }
 
         public static float GetAveragePixelDifference(byte[] imgA, byte[] imgB)
@@ -363,7 +353,7 @@ namespace CommonLib.Img
 
             for (int i = 0; i < imgA.Length; i++) totalDif += Math.Abs(imgA[i] - imgB[i]);
 
-            return totalDif / (float)pixelCount;
+            return totalDif / pixelCount;
         }
 
         public static float GetAveragePixelDifference(xImage a, xImage b, out float totalDifference)
@@ -375,7 +365,7 @@ namespace CommonLib.Img
                 var aImg = a.LockImg(System.Drawing.Imaging.ImageLockMode.ReadOnly);
                 var bImg = b.LockImg(System.Drawing.Imaging.ImageLockMode.ReadOnly);
 
-                pixelCount = (float)(aImg.Length);
+                pixelCount = aImg.Length;
                 for (int i = 0; i < aImg.Length; i++)
                 {
                     totalDif += Math.Abs(aImg[i] - bImg[i]);
@@ -389,7 +379,7 @@ namespace CommonLib.Img
                 totalDifference = totalDif;
             }
 
-            return totalDif / (float)pixelCount;
+            return totalDif / pixelCount;
         }
         public static float GetAveragePixelDifference(xImage a, xImage b)
         {
@@ -447,7 +437,7 @@ namespace CommonLib.Img
                 totalDifference = totalDif;
             }
 
-            return totalDif / (float)pixelCount;
+            return totalDif / pixelCount;
         }
         public static float GetAveragePixelDifference(xImage a, xImage b, ColorElementBGRA colorFilter)
         {
@@ -474,7 +464,7 @@ namespace CommonLib.Img
                 b.UnLockImg(false);
             }
 
-            return totalDif / (float)pixelCount;
+            return totalDif / pixelCount;
         }
         #endregion
     }
