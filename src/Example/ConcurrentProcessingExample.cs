@@ -25,7 +25,7 @@ namespace Example
             // we must use the type based class WaitableTaskList<Fibonacci> 
             WaitableTaskList<Fibonacci> t = TaskFactory<Fibonacci>.Create<Int64>(Fibonacci.Calculate, args.ToArray());
             t.BeginAll();
-            if (t.WaitComplete(-1))
+            if (t.WaitComplete(Timeout.Infinite))
             {
                 //Done with calculations.  Loop through the results
                 Console.WriteLine("Calculations Complete. Elapsed Time: " + t.Elapsed.TotalMilliseconds + "ms");

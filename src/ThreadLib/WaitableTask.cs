@@ -112,11 +112,11 @@ namespace ThreadLib
 			return _completeEvent.WaitOne(timeout);
 		}
 
-		public virtual bool WaitComplete(Proc yieldTo, int yieldPeriod = 100, int timeout = -1)
+		public virtual bool WaitComplete(Proc yieldTo, int yieldPeriod = 100, int timeout = Timeout.Infinite)
 		{
 			bool retVal = false;
 			Stopwatch timer = Stopwatch.StartNew();
-			while (timer.Elapsed.TotalMilliseconds < timeout || timeout == -1)
+			while (timer.Elapsed.TotalMilliseconds < timeout || timeout == Timeout.Infinite)
 			{
 				retVal = _completeEvent.WaitOne(yieldPeriod);
 				if (retVal)

@@ -109,11 +109,11 @@ namespace ThreadLib
 			return _listCompleteSignal.WaitOne(timeout);
 		}
 
-		public virtual bool WaitComplete(Proc yieldTo, int yieldPeriod = 100, int timeout = -1)
+		public virtual bool WaitComplete(Proc yieldTo, int yieldPeriod = 100, int timeout = Timeout.Infinite)
 		{
 			Stopwatch timer = Stopwatch.StartNew();
 
-			while (timeout == -1 || timer.ElapsedMilliseconds < timeout)
+			while (timeout == Timeout.Infinite || timer.ElapsedMilliseconds < timeout)
 			{
 				if (_listCompleteSignal.WaitOne(yieldPeriod))
 					return true;
